@@ -321,7 +321,7 @@ Website: http://studio.example/";
         /// </summary>
         private static string GetDesktopPreferencesPath()
         {
-            string root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "NorteZo", "SudokuGame");
+            string root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "NorteZo", "SudokuGame");
             Directory.CreateDirectory(root);
             return Path.Combine(root, "preferences.json");
         }
@@ -901,7 +901,7 @@ Website: http://studio.example/";
                     float alpha = MathHelper.Clamp(1f - normalized, 0f, 1f);
                     alpha *= alpha;
                     alpha = (float)Math.Pow(alpha, 1.6f);
-                    data[y * diameter + x] = new Color(255, 255, 255, (byte)(alpha * 255));
+                    data[y * diameter + x] = new Color((byte)255, (byte)255, (byte)255, (byte)(alpha * 255));
                 }
             }
 
