@@ -90,9 +90,12 @@ namespace SudokuGame.Tests
         private static (int Row, int Col) FirstCell(Game1 game, bool given)
         {
             int[,] puzzle = Get<int[,]>(game, "puzzle");
-            for (int i = 0; i < puzzle.Length; i++)
+            for (int r = 0; r < puzzle.GetLength(0); r++)
             {
-                if ((puzzle[i / puzzle.GetLength(1), i % puzzle.GetLength(1)] != 0) == given) return (i / puzzle.GetLength(1), i % puzzle.GetLength(1));
+                for (int c = 0; c < puzzle.GetLength(1); c++)
+                {
+                    if ((puzzle[r, c] != 0) == given) return (r, c);
+                }
             }
             throw new InvalidOperationException("no such cell");
         }
