@@ -965,7 +965,7 @@ Website: http://studio.example/";
             float titleScaleValue = Math.Min(0.78f, buttonTextScale * 0.95f);
             float subtitleScaleValue = Math.Min(0.42f, buttonTextScale * 0.58f);
             float headingScale = Math.Min(0.4f, buttonTextScale * 0.55f);
-            float valueScale = Math.Min(1.0f, titleScale * 1.2f);
+            float valueScale = Math.Min(1.0f, titleScaleValue * 1.2f);
 
             // Falls back to fixed heights when no font is loaded yet.
             int titleHeight = font != null ? (int)Math.Ceiling(font.LineSpacing * titleScaleValue) : 28;
