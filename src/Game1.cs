@@ -35,7 +35,7 @@ namespace SudokuGame
         private float winModalAnimation; // 0 = hidden, 1 = fully visible
         private Color cellColor;
 
-        private GraphicsDeviceManager _graphics;
+        private GraphicsDeviceManager graphics;
         private SpriteBatch spriteBatch;
         private Texture2D pixel;
         private Texture2D glowTexture;
@@ -207,7 +207,7 @@ Website: http://studio.example/";
 
         public Game1()
         {
-            _graphics = new GraphicsDeviceManager(this);
+            graphics = new GraphicsDeviceManager(this);
             Content.RootDirectory = "Content";
             IsMouseVisible = true;
         }
@@ -867,15 +867,15 @@ Website: http://studio.example/";
             {
                 for (int x = 0; x < width; x++)
                 {
-                    bool isCorner = true;
+                    bool isInside = true;
                     // Inside each corner square, a pixel is kept only if it lies within radius of
                     // that corner's circle centre. All other pixels are kept.
-                    if (x < radius && y < radius) isCorner = Vector2.Distance(new Vector2(x, y), new Vector2(radius, radius)) <= radius;
-                    else if (x >= width - radius && y < radius) isCorner = Vector2.Distance(new Vector2(x, y), new Vector2(width - radius - 1, radius)) <= radius;
-                    else if (x < radius && y >= height - radius) isCorner = Vector2.Distance(new Vector2(x, y), new Vector2(radius, height - radius - 1)) <= radius;
-                    else if (x >= width - radius && y >= height - radius) isCorner = Vector2.Distance(new Vector2(x, y), new Vector2(width - radius - 1, height - radius - 1)) <= radius;
+                    if (x < radius && y < radius) isInside = Vector2.Distance(new Vector2(x, y), new Vector2(radius, radius)) <= radius;
+                    else if (x >= width - radius && y < radius) isInside = Vector2.Distance(new Vector2(x, y), new Vector2(width - radius - 1, radius)) <= radius;
+                    else if (x < radius && y >= height - radius) isInside = Vector2.Distance(new Vector2(x, y), new Vector2(radius, height - radius - 1)) <= radius;
+                    else if (x >= width - radius && y >= height - radius) isInside = Vector2.Distance(new Vector2(x, y), new Vector2(width - radius - 1, height - radius - 1)) <= radius;
 
-                    data[y * width + x] = isCorner ? color : Color.Transparent;
+                    data[y * width + x] = isInside ? color : Color.Transparent;
                 }
             }
             texture.SetData(data);
@@ -962,14 +962,14 @@ Website: http://studio.example/";
         {
             // These scales must match those used in DrawWinModal, or the computed height will not
             // fit the drawn text.
-            float titleScaleValue = Math.Min(0.78f, buttonTextScale * 0.95f);
-            float subtitleScaleValue = Math.Min(0.42f, buttonTextScale * 0.58f);
+            float titleTextScale = Math.Min(0.78f, buttonTextScale * 0.95f);
+            float subtitleScale = Math.Min(0.42f, buttonTextScale * 0.58f);
             float headingScale = Math.Min(0.4f, buttonTextScale * 0.55f);
-            float valueScale = Math.Min(1.0f, titleScaleValue * 1.2f);
+            float valueScale = Math.Min(1.0f, titleTextScale * 1.2f);
 
             // Falls back to fixed heights when no font is loaded yet.
-            int titleHeight = font != null ? (int)Math.Ceiling(font.LineSpacing * titleScaleValue) : 28;
-            int subtitleHeight = font != null ? (int)Math.Ceiling(font.LineSpacing * subtitleScaleValue) : 16;
+            int titleHeight = font != null ? (int)Math.Ceiling(font.LineSpacing * titleTextScale) : 28;
+            int subtitleHeight = font != null ? (int)Math.Ceiling(font.LineSpacing * subtitleScale) : 16;
             int headingHeight = font != null ? (int)Math.Ceiling(font.LineSpacing * headingScale) : 14;
             int valueHeight = font != null ? (int)Math.Ceiling(font.LineSpacing * valueScale) : 34;
 
@@ -990,12 +990,12 @@ Website: http://studio.example/";
             int centeredY = Math.Max(safeTop + largeSpacing * 2, usableTop + (usableBottom - usableTop - clampedHeight) / 2);
             winPanel = new Rectangle(panelX, centeredY, panelWidth, clampedHeight);
 
-            int halfGap = mediumSpacing;
-            int buttonW = (winPanel.Width - winPanelPadding * 2 - halfGap) / 2;
+            int buttonGap = mediumSpacing;
+            int buttonW = (winPanel.Width - winPanelPadding * 2 - buttonGap) / 2;
             int buttonY = winPanel.Bottom - winPanelPadding - buttonHeight;
 
             winHomeButton = new Rectangle(winPanel.X + winPanelPadding, buttonY, buttonW, buttonHeight);
-            winNextPuzzleButton = new Rectangle(winHomeButton.Right + halfGap, buttonY, buttonW, buttonHeight);
+            winNextPuzzleButton = new Rectangle(winHomeButton.Right + buttonGap, buttonY, buttonW, buttonHeight);
             RebuildWinPanelTextures();
         }
 
@@ -1007,7 +1007,7 @@ Website: http://studio.example/";
             int buttonCorner = Math.Max(18, Math.Min(28, winHomeButton.Height / 2));
 
             ReplaceTexture(ref winPanelTexture, CreateRoundedRectangle(winPanel.Width, winPanel.Height, panelCorner, Color.White));
-            // Home and Next Puzzle share one texture for the same reason.
+            // Home and Next Puzzle have the same size, so one texture serves both.
             ReplaceTexture(ref winActionButtonTexture, CreateRoundedRectangle(winHomeButton.Width, winHomeButton.Height, buttonCorner, Color.White));
         }
 
@@ -1187,13 +1187,13 @@ Website: http://studio.example/";
         /// </summary>
         private void DrawVerticalFade(Rectangle rect, bool fromTop, Color color)
         {
-            int bands = Math.Max(2, rect.Height / 3);
+            int bandStep = Math.Max(2, rect.Height / 3);
             float[] alphaSteps = fromTop ? new[] { 0.95f, 0.55f, 0.22f } : new[] { 0.22f, 0.55f, 0.95f };
 
             for (int i = 0; i < 3; i++)
             {
-                int bandY = rect.Y + bands * i;
-                int bandHeight = i == 2 ? (rect.Bottom - bandY) : bands;
+                int bandY = rect.Y + bandStep * i;
+                int bandHeight = i == 2 ? (rect.Bottom - bandY) : bandStep;
                 spriteBatch.Draw(pixel, new Rectangle(rect.X, bandY, rect.Width, bandHeight), color * alphaSteps[i]);
             }
         }
@@ -1999,8 +1999,8 @@ Website: http://studio.example/";
             spriteBatch.DrawString(font, titleText, titlePos, new Color(37, 49, 76), 0f, Vector2.Zero, titleTextScale, SpriteEffects.None, 0f);
             spriteBatch.DrawString(font, subTitleText, subTitlePos, new Color(108, 118, 140), 0f, Vector2.Zero, subTitleScale, SpriteEffects.None, 0f);
 
-            int thickLine = Math.Max(1, screenWidth / 280);
-            int thinLine = Math.Max(3, screenWidth / 120);
+            int thinLine = Math.Max(1, screenWidth / 280);
+            int thickLine = Math.Max(3, screenWidth / 120);
             int boardDrawn = cellSize * boardSize;
 
             Rectangle boardShadowRect = new Rectangle(gameBoardPanel.X + 6, gameBoardPanel.Y + 8, gameBoardPanel.Width, gameBoardPanel.Height);
@@ -2045,8 +2045,8 @@ Website: http://studio.example/";
                     Rectangle innerHighlight = new Rectangle(cellRect.X + 1, cellRect.Y + 1, cellRect.Width - 2, 1);
                     spriteBatch.Draw(pixel, innerHighlight, Color.White * 0.4f);
 
-                    Rectangle topCellBorder = new Rectangle(cellRect.X, cellRect.Y, cellRect.Width, thickLine);
-                    Rectangle leftCellBorder = new Rectangle(cellRect.X, cellRect.Y, thickLine, cellRect.Height);
+                    Rectangle topCellBorder = new Rectangle(cellRect.X, cellRect.Y, cellRect.Width, thinLine);
+                    Rectangle leftCellBorder = new Rectangle(cellRect.X, cellRect.Y, thinLine, cellRect.Height);
                     spriteBatch.Draw(pixel, topCellBorder, new Color(126, 139, 166));
                     spriteBatch.Draw(pixel, leftCellBorder, new Color(126, 139, 166));
 
@@ -2077,13 +2077,13 @@ Website: http://studio.example/";
             // outer edges, because the loop runs up to boardSize.
             for (int i = 0; i <= boardSize; i += boxRows)
             {
-                Rectangle horizontalBoxBorder = new Rectangle(offsetX, offsetY + i * cellSize, boardDrawn, thinLine);
+                Rectangle horizontalBoxBorder = new Rectangle(offsetX, offsetY + i * cellSize, boardDrawn, thickLine);
                 spriteBatch.Draw(pixel, horizontalBoxBorder, new Color(48, 60, 84));
             }
 
             for (int i = 0; i <= boardSize; i += boxCols)
             {
-                Rectangle verticalBoxBorder = new Rectangle(offsetX + i * cellSize, offsetY, thinLine, boardDrawn);
+                Rectangle verticalBoxBorder = new Rectangle(offsetX + i * cellSize, offsetY, thickLine, boardDrawn);
                 spriteBatch.Draw(pixel, verticalBoxBorder, new Color(48, 60, 84));
             }
 
@@ -2092,8 +2092,8 @@ Website: http://studio.example/";
                 Rectangle btn = numberButtons[i];
                 string num = (i + 1).ToString();
                 // Highlights the number button that matches the digit in the selected cell.
-                bool ismatch = selectedRow != -1 && selectedCol != -1 && board[selectedRow, selectedCol] == i + 1;
-                DrawStaticButton(btn, num, ismatch ? new Color(92, 126, 210) : new Color(118, 133, 154), Color.White, buttonTextScale, new Color(66, 79, 103), ismatch ? 0.1f : 0f);
+                bool isMatch = selectedRow != -1 && selectedCol != -1 && board[selectedRow, selectedCol] == i + 1;
+                DrawStaticButton(btn, num, isMatch ? new Color(92, 126, 210) : new Color(118, 133, 154), Color.White, buttonTextScale, new Color(66, 79, 103), isMatch ? 0.1f : 0f);
             }
 
             DrawStaticButton(clearButton, "Clear", new Color(169, 52, 52), Color.White, Math.Min(0.72f, buttonTextScale), new Color(114, 33, 33), 0.04f);
