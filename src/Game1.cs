@@ -1387,11 +1387,9 @@ Website: http://studio.example/";
                     return;
                 }
 
-                int boardW = gridSize;
-                int boardH = gridSize;
                 // The bounds use the rounded gridSize, so a pointer in the leftover margin never
                 // produces a column or row equal to boardSize.
-                if (pointerX >= offsetX && pointerX < offsetX + boardW && pointerY >= offsetY && pointerY < offsetY + boardH)
+                if (pointerX >= offsetX && pointerX < offsetX + gridSize && pointerY >= offsetY && pointerY < offsetY + gridSize)
                 {
                     selectedCol = (pointerX - offsetX) / cellSize;
                     selectedRow = (pointerY - offsetY) / cellSize;
@@ -1406,8 +1404,7 @@ Website: http://studio.example/";
                     {
                         if (gameWon) continue;
 
-                        int val = i + 1;
-                        board[selectedRow, selectedCol] = val;
+                        board[selectedRow, selectedCol] = i + 1;
 
                         // A wrong entry is judged against the stored solution, not against row,
                         // column or box conflicts. A digit with no visible conflict can still be
@@ -1831,7 +1828,7 @@ Website: http://studio.example/";
                 // The thumb size matches the visible share of the text. For example, with a
                 // 400-pixel viewport and a scroll range of 600, the thumb is 400 * 400 / 1000 =
                 // 160 pixels, with a minimum of 24.
-                int thumbHeight = Math.Max(24, (int)(privacyTextViewport.Height * (privacyTextViewport.Height / (float)(privacyTextViewport.Height + privacyMaxScroll))));
+                int thumbHeight = Math.Max(24, (int)(privacyTextViewport.Height * (privacyTextViewport.Height / (privacyTextViewport.Height + privacyMaxScroll))));
                 float progress = privacyScrollOffset / privacyMaxScroll;
                 int thumbY = track.Y + (int)((track.Height - thumbHeight) * progress);
                 Rectangle thumb = new Rectangle(track.X, thumbY, track.Width, thumbHeight);
@@ -2001,7 +1998,6 @@ Website: http://studio.example/";
 
             int thinLine = Math.Max(1, screenWidth / 280);
             int thickLine = Math.Max(3, screenWidth / 120);
-            int boardDrawn = cellSize * boardSize;
 
             Rectangle boardShadowRect = new Rectangle(gameBoardPanel.X + 6, gameBoardPanel.Y + 8, gameBoardPanel.Width, gameBoardPanel.Height);
             spriteBatch.Draw(gameBoardPanelTexture, boardShadowRect, new Color(0, 0, 0, 32));
@@ -2068,8 +2064,8 @@ Website: http://studio.example/";
                 }
             }
 
-            Rectangle rightBoardBorder = new Rectangle(offsetX + boardDrawn - 2, offsetY, 2, boardDrawn);
-            Rectangle bottomBoardBorder = new Rectangle(offsetX, offsetY + boardDrawn - 2, boardDrawn, 2);
+            Rectangle rightBoardBorder = new Rectangle(offsetX + gridSize - 2, offsetY, 2, gridSize);
+            Rectangle bottomBoardBorder = new Rectangle(offsetX, offsetY + gridSize - 2, gridSize, 2);
             spriteBatch.Draw(pixel, rightBoardBorder, new Color(56, 66, 88));
             spriteBatch.Draw(pixel, bottomBoardBorder, new Color(56, 66, 88));
 
@@ -2077,13 +2073,13 @@ Website: http://studio.example/";
             // outer edges, because the loop runs up to boardSize.
             for (int i = 0; i <= boardSize; i += boxRows)
             {
-                Rectangle horizontalBoxBorder = new Rectangle(offsetX, offsetY + i * cellSize, boardDrawn, thickLine);
+                Rectangle horizontalBoxBorder = new Rectangle(offsetX, offsetY + i * cellSize, gridSize, thickLine);
                 spriteBatch.Draw(pixel, horizontalBoxBorder, new Color(48, 60, 84));
             }
 
             for (int i = 0; i <= boardSize; i += boxCols)
             {
-                Rectangle verticalBoxBorder = new Rectangle(offsetX + i * cellSize, offsetY, thickLine, boardDrawn);
+                Rectangle verticalBoxBorder = new Rectangle(offsetX + i * cellSize, offsetY, thickLine, gridSize);
                 spriteBatch.Draw(pixel, verticalBoxBorder, new Color(48, 60, 84));
             }
 
